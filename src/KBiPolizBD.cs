@@ -54,10 +54,9 @@ namespace KBiPolizBD
             // payload, so this only works after both have been called once; before that the new
             // channel is built from null values and login is sent a null array.
             Set_Appserver(g_valueA, g_valueB);
-            // Only a return code of 1 counts as a failed login here; a CommunicationException or
-            // TimeoutException inside ProgramLogin returns 0, so a login that never reached the
-            // server passes this check and the retried call then goes out on the new channel.
-            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
+            // A return code of 1 is a failed login; a CommunicationException or TimeoutException
+            // inside ProgramLogin returns 0 with 0 in the data, so that counts as failed too.
+            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1 || g_data_out is int)
             {
                 throw new COMException(g_Txterror);
             }
@@ -67,8 +66,10 @@ namespace KBiPolizBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // Each call replaces the channel without closing the previous one; only the channel
-            // current at Dispose is closed or aborted.
+            // Each call aborts the channel it replaces; the channel current at Dispose is closed or
+            // aborted there.
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new KactusDiscovery.ServiceWrapper<IKBiPolizWCF>(valueA, valueB).Channel;
         }
 
@@ -114,18 +115,12 @@ namespace KBiPolizBD
                     return var;
                 }
             }
-            catch (TimeoutException)
+            catch (TimeoutException g)
             {
+                // The server may have applied the delta already: the session is renewed, but the
+                // call is not sent again.
                 InicializaServer();
-                object var = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (var == null)
-                {
-                    return DBNull.Value;
-                }
-                else
-                {
-                    return var;
-                }
+                throw new COMException(g.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -563,14 +558,12 @@ namespace KBiPolizBD
                 pDataOUT = dataout;
                 return Intout;
             }
-            catch (TimeoutException)
+            catch (TimeoutException g)
             {
+                // The server may have executed the statement already: the session is renewed, but
+                // the call is not sent again.
                 InicializaServer();
-                object[] strData = (object[])pDataIN;
-                object[] dataout;
-                int Intout = com.EjecutarSQL(strData, out dataout, out pStError);
-                pDataOUT = dataout;
-                return Intout;
+                throw new COMException(g.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

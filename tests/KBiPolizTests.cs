@@ -198,21 +198,30 @@ namespace KBiPolizBD.Tests
             Assert.Contains("InvalidCastException", Assert.Throws<COMException>(() => kb.EjecutarSQL("select 1", out dataOut, out error)).Message);
         }
 
-        [Fact]
-        public void LostSessionReconnectsAndReplaysLogin()
+        void RestartServer()
         {
             host.Close();
             host = KBiPolizWCF.Program.Open(port);
+        }
+
+        // Under Mono a lost session raises TimeoutException, as a call whose answer never came does.
+        [Fact]
+        public void LostSessionReconnectsAndReplaysLogin()
+        {
+            Write("sesion", "s1");
+            RestartServer();
             object dataOut;
             string error;
+            int errorCount;
+            object ownerData = "";
+            Assert.Throws<COMException>(() => kb.AS_ApplyUpdates("sesion", "s2", 0, out errorCount, ref ownerData));
+            RestartServer();
+            Assert.Throws<COMException>(() => kb.EjecutarSQL(new object[] { "select 1" }, out dataOut, out error));
             Assert.Equal(1, kb.EjecutarSQL(new object[] { "select 1" }, out dataOut, out error));
             Assert.Equal(new object[] { "select 1", "ana", null }, dataOut);
-            Write("sesion", "s1");
-            host.Close();
-            host = KBiPolizWCF.Program.Open(port);
+            RestartServer();
             int recsOut;
             object param = "";
-            object ownerData = "";
             Assert.Equal("s1", kb.AS_GetRecords("sesion", -1, out recsOut, 0, "", ref param, ref ownerData));
             Assert.Equal("ana", GenericOut(new object[0])[0]);
         }
