@@ -15,7 +15,7 @@ namespace KBiPolizBD
     [Guid("7D0D6D1E-2E99-4534-AEB8-C891AF461037")]
     public interface IKBiPoliz
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -53,7 +53,7 @@ namespace KBiPolizBD
             // Reconnecting replays the last Set_Appserver arguments and the last ProgramLogin
             // payload, so this only works after both have been called once; before that the new
             // channel is built from null values and login is sent a null array.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             // A return code of 1 is a failed login; a CommunicationException or TimeoutException
             // inside ProgramLogin returns 0 with 0 in the data, so that counts as failed too.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1 || g_data_out is int)
@@ -62,22 +62,22 @@ namespace KBiPolizBD
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             // Each call aborts the channel it replaces; the channel current at Dispose is closed or
             // aborted there.
             if (com != null)
                 ((IClientChannel)com).Abort();
-            com = new KactusDiscovery.ServiceWrapper<IKBiPolizWCF>(valueA, valueB).Channel;
+            com = new KactusDiscovery.ServiceWrapper<IKBiPolizWCF>(host, port).Channel;
         }
 
         object g_data_in;
         object g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_host;
+        string g_port;
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
