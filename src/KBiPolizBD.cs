@@ -83,8 +83,8 @@ namespace KBiPolizBD
         {
             try
             {
-                object var = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (var == null)
+                object result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (result == null)
                 {
                     // A null result is turned into DBNull so the COM client receives an empty
                     // variant.
@@ -92,7 +92,7 @@ namespace KBiPolizBD
                 }
                 else
                 {
-                    return var;
+                    return result;
                 }
 
             }
@@ -105,14 +105,14 @@ namespace KBiPolizBD
                 // A single reconnect and retry; if the retried call fails again the exception
                 // leaves the method unwrapped instead of as a COMException.
                 InicializaServer();
-                object var = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (var == null)
+                object result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (result == null)
                 {
                     return DBNull.Value;
                 }
                 else
                 {
-                    return var;
+                    return result;
                 }
             }
             catch (TimeoutException g)
@@ -154,11 +154,11 @@ namespace KBiPolizBD
 
             try
             {
-                object var = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Par, ref OwnerData);
+                object result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Par, ref OwnerData);
                 // The caller's Params always comes back as an empty string, whatever the service
                 // returned in Par.
                 Params = "";
-                return var;
+                return result;
             }
             catch (FaultException ex)
             {
@@ -167,16 +167,16 @@ namespace KBiPolizBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                object var = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Par, ref OwnerData);
+                object result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Par, ref OwnerData);
                 Params = "";
-                return var;
+                return result;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                object var = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Par, ref OwnerData);
+                object result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Par, ref OwnerData);
                 Params = "";
-                return var;
+                return result;
             }
             catch (Exception ex)
             {
