@@ -485,9 +485,7 @@ namespace KBiPolizBD
             try
             {
                 object[] strData = (object[])pDataIN;
-                int Intout = com.GenerarRMT(strData);
-
-                return Intout;
+                return com.GenerarRMT(strData);
             }
             catch (FaultException ex)
             {
